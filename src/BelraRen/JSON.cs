@@ -85,8 +85,8 @@ namespace BelraRen
                         // UploadValues posts the collection as application/x-www-form-urlencoded,
                         // using POST by default.
                         var outDatas = wc.UploadValues(URL, parametros);
-                        // The reply bytes are decoded as ASCII, not through wc.Encoding.
-                        string outString = System.Text.Encoding.ASCII.GetString(outDatas);
+                        // The reply bytes are decoded as UTF-8, not through wc.Encoding.
+                        string outString = System.Text.Encoding.UTF8.GetString(outDatas);
                         return outString;
 
                     }
@@ -117,7 +117,7 @@ namespace BelraRen
             PostData(URL, "", Metod, postData);
         }
         /// <summary>
-        /// The body is ASCII-encoded, and the response is read but not returned to the caller.
+        /// The body is UTF-8-encoded, and the response is read but not returned to the caller.
         /// </summary>
         public static void PostData(string URL, string Token, Metodo Metod, string data)
         {
@@ -131,7 +131,7 @@ namespace BelraRen
                     httpWebRequest.Headers.Add("Authorization", "Bearer " + Token);
                 httpWebRequest.Method = Metod.ToString();
 
-                ASCIIEncoding encoding = new ASCIIEncoding();
+                UTF8Encoding encoding = new UTF8Encoding();
                 byte[] bytes = encoding.GetBytes(data);
 
 
@@ -143,6 +143,7 @@ namespace BelraRen
                 Stream respostaForm = resposta.GetResponseStream();
                 StreamReader respostaScript = new StreamReader(respostaForm);
                 string resultado = respostaScript.ReadToEnd();
+                resposta.Close();
             }
             catch (WebException ex)
             {
@@ -182,6 +183,7 @@ namespace BelraRen
                 Stream respostaForm = resposta.GetResponseStream();
                 StreamReader respostaScript = new StreamReader(respostaForm);
                 string resultado = respostaScript.ReadToEnd();
+                resposta.Close();
 
 
                 return resultado;
