@@ -3,6 +3,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Collections.Specialized;
+using System.Web.Configuration;
 using BelraRen;
 namespace ExemploAPI
 {
@@ -28,7 +29,7 @@ namespace ExemploAPI
 
                 // The two-argument GetData sends these fields as a form POST. The reply is
                 // HTML-encoded because a Literal renders its text as raw markup.
-                LiteralResultado.Text = HttpUtility.HtmlEncode(JSON.GetData("https://api.belraren.com.br/token", parametros));
+                LiteralResultado.Text = HttpUtility.HtmlEncode(JSON.GetData(WebConfigurationManager.AppSettings["URLToken"], parametros));
             }
             catch (Exception ex)
             {
