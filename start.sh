@@ -30,12 +30,12 @@ http {
 }
 CONF
 set -m
-dotnet run stubs/TokenServer.cs & stub=$!
-fastcgi-mono-server4 /applications=/:"$site" /socket=tcp:127.0.0.1:9000 & fcgi=$!
-nginx -c "$run/nginx.conf" & web=$!
-trap 'kill -- -$stub -$fcgi -$web 2>/dev/null; wait; rm -rf "$run"' EXIT
+trap 'kill -- $(jobs -p | sed "s/^/-/") 2>/dev/null; wait; rm -rf "$run"' EXIT
 trap exit INT TERM
+dotnet run stubs/TokenServer.cs &
 until curl -s -o /dev/null http://127.0.0.1:8081/; do sleep 1; done
+fastcgi-mono-server4 /applications=/:"$site" /socket=tcp:127.0.0.1:9000 &
+nginx -c "$run/nginx.conf" &
 until curl -sf -o /dev/null http://127.0.0.1:8080/; do sleep 1; done
 echo "Serving http://127.0.0.1:8080/"
 wait
