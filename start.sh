@@ -31,7 +31,7 @@ http {
 CONF
 set -m
 trap 'kill -- $(jobs -p | sed "s/^/-/") 2>/dev/null; wait; rm -rf "$run"' EXIT
-trap exit INT TERM
+trap 'exit 0' INT TERM
 dotnet run stubs/TokenServer.cs &
 until curl -s -o /dev/null http://127.0.0.1:8081/; do sleep 1; done
 fastcgi-mono-server4 /applications=/:"$site" /socket=tcp:127.0.0.1:9000 &
