@@ -70,9 +70,9 @@ namespace BelraRen
                             foreach (string key in parametros)
                             {
                                 string value = parametros[key];
-                                // Pairs are joined as written, for example a=1 and b=2 give
-                                // "a=1&b=2&" before the trailing '&' is trimmed.
-                                parametrosURL = parametrosURL + key + "=" + value + "&";
+                                // Names and values are URL-encoded, for example a=1 and b="x y" give
+                                // "a=1&b=x+y&" before the trailing '&' is trimmed.
+                                parametrosURL = parametrosURL + WebUtility.UrlEncode(key) + "=" + WebUtility.UrlEncode(value) + "&";
                             }
                             parametrosURL = parametrosURL.Substring(0, parametrosURL.Length - 1);
                             URL = URL + "?" + parametrosURL;
@@ -149,6 +149,8 @@ namespace BelraRen
             {
                 // Only the message survives; the status code and response body of the failed
                 // request are not passed on.
+                if (ex.Response != null)
+                    ex.Response.Close();
                 throw new Exception(ex.Message);
 
             }
@@ -197,6 +199,7 @@ namespace BelraRen
                 // The server's error body becomes the exception message, so API error details
                 // reach the caller.
                 string errMessage = new StreamReader(ex.Response.GetResponseStream()).ReadToEnd();
+                ex.Response.Close();
                 throw new Exception(errMessage);
 
             }

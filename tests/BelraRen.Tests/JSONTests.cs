@@ -79,11 +79,11 @@ namespace BelraRen.Tests
         {
             using (Servidor s = new Servidor(200, "olá"))
             {
-                NameValueCollection parametros = new NameValueCollection { { "a", "1" }, { "b", "2" } };
+                NameValueCollection parametros = new NameValueCollection { { "a", "1" }, { "b", "2" }, { "c", "x & é" } };
 
                 Assert.Equal("olá", JSON.GetData(s.URL + "dados", "abc", parametros, true));
                 Assert.Equal("olá", JSON.GetData(s.URL + "dados", "", parametros, true));
-                Assert.Equal(new[] { "GET", "/dados?a=1&b=2", "Bearer abc" }, new[] { s.Pedidos[0][0], s.Pedidos[0][1], s.Pedidos[0][2] });
+                Assert.Equal(new[] { "GET", "/dados?a=1&b=2&c=x+%26+%C3%A9", "Bearer abc" }, new[] { s.Pedidos[0][0], s.Pedidos[0][1], s.Pedidos[0][2] });
                 Assert.Null(s.Pedidos[1][2]);
             }
         }
