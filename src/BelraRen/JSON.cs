@@ -77,8 +77,7 @@ namespace BelraRen
                             parametrosURL = parametrosURL.Substring(0, parametrosURL.Length - 1);
                             URL = URL + "?" + parametrosURL;
                         }
-                        string result = wc.DownloadString(URL);
-                        return result;
+                        return wc.DownloadString(URL);
                     }
                     else
                     {
@@ -86,8 +85,7 @@ namespace BelraRen
                         // using POST by default.
                         var outDatas = wc.UploadValues(URL, parametros);
                         // The reply bytes are decoded as UTF-8, not through wc.Encoding.
-                        string outString = System.Text.Encoding.UTF8.GetString(outDatas);
-                        return outString;
+                        return Encoding.UTF8.GetString(outDatas);
 
                     }
                 }
