@@ -140,7 +140,7 @@ namespace BelraRen
                 WebResponse resposta = httpWebRequest.GetResponse();
                 Stream respostaForm = resposta.GetResponseStream();
                 StreamReader respostaScript = new StreamReader(respostaForm);
-                string resultado = respostaScript.ReadToEnd();
+                respostaScript.ReadToEnd();
                 resposta.Close();
             }
             catch (WebException ex)
