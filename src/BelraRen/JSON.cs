@@ -138,9 +138,9 @@ namespace BelraRen
                 newStream.Close();
 
                 WebResponse resposta = httpWebRequest.GetResponse();
-                Stream respostaForm = resposta.GetResponseStream();
-                StreamReader respostaScript = new StreamReader(respostaForm);
-                respostaScript.ReadToEnd();
+                Stream respostaStream = resposta.GetResponseStream();
+                StreamReader respostaReader = new StreamReader(respostaStream);
+                respostaReader.ReadToEnd();
                 resposta.Close();
             }
             catch (WebException ex)
@@ -180,9 +180,9 @@ namespace BelraRen
                 newStream.Close();
 
                 WebResponse resposta = httpWebRequest.GetResponse();
-                Stream respostaForm = resposta.GetResponseStream();
-                StreamReader respostaScript = new StreamReader(respostaForm);
-                string resultado = respostaScript.ReadToEnd();
+                Stream respostaStream = resposta.GetResponseStream();
+                StreamReader respostaReader = new StreamReader(respostaStream);
+                string resultado = respostaReader.ReadToEnd();
                 resposta.Close();
 
 
